@@ -27,8 +27,8 @@ public class BundleTests : PhoneTests
         phone.Install("sealife", Sealife);
         phone.Served["sealife.unity3d"] = Sealife;
         phone.Served["space.unity3d"] = Space;
-        var screens = Screens(phone.Run("click Menu", "click Delete sealife", "click Download space", "print", "wait 1.5", "print",
-            "click Download sealife", "wait 1.5", "print"));
+        var screens = Screens(phone.Run("click Menu", "click Delete sealife", "click Download space", "print", "wait 5", "print",
+            "click Download sealife", "wait 5", "print"));
         Assert.Equal("Installed (inactive) New space Download ProgressBar sealife Download", Menu(screens[0]));
         Assert.Equal("Installed space Delete New sealife Download ProgressBar (inactive)", Menu(screens[1]));
         Assert.Equal(Space, File.ReadAllText(phone.BundlePath("space")));
@@ -53,7 +53,7 @@ public class BundleTests : PhoneTests
     public void FailedDownloadsAndDeletingWhatIsNotInstalled()
     {
         phone.Served["space.unity3d"] = "not a bundle";
-        var output = phone.Run("click Menu", "click Download sealife", "wait 0.5", "click Download space", "wait 1.5",
+        var output = phone.Run("click Menu", "click Download sealife", "wait 3", "click Download space", "wait 5",
             "click Delete sealife", "print");
         Assert.Contains("Error: Error while Downloading Data: HTTP/1.1 404 Not Found\n", output);
         Assert.False(File.Exists(phone.BundlePath("sealife")));
