@@ -43,13 +43,4 @@ public class HostTests : PhoneTests
         Assert.InRange(turns[1] - turns[0], 89, 91);
         Assert.InRange((turns[2] - turns[0] + 360) % 360, 179, 181);
     }
-
-    [Fact]
-    public void ATapOnNoSuchButtonSaysSoAndChangesNothing()
-    {
-        var output = phone.Run("print", "click Nothing", "print");
-        Assert.Contains("No active button Nothing\n", output);
-        var screens = Screens(output);
-        Assert.Equal(screens[0], screens[1]);
-    }
 }

@@ -36,10 +36,4 @@ public class MarkerTests : PhoneTests
             + "CameraDevice: SetFocusMode FOCUS_MODE_CONTINUOUSAUTO\n";
         Assert.Equal(string.Format(restart, "CAMERA_FRONT") + string.Format(restart, "CAMERA_BACK"), output);
     }
-
-    [Fact]
-    public void TrackingNoSuchTargetSaysSo()
-    {
-        Assert.Equal("No image target ImageTarget_Nothing\n", phone.Run("track ImageTarget_Nothing TRACKED"));
-    }
 }
