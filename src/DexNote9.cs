@@ -13,6 +13,7 @@ public class DexNote9 : MonoBehaviour, ITrackableEventHandler
     VideoPlayer videoPlayerNote9;
     VideoPlayer videoPlayerDex;
     TrackableBehaviour mTrackableBehaviour;
+    bool dexPlayed;
     public string note9Video;
     public string dexVideo;
     public Animator animator;
@@ -38,13 +39,14 @@ public class DexNote9 : MonoBehaviour, ITrackableEventHandler
 
     void Update()
     {
-        // A disabled dexRenderer is the guard that stops this firing again on every frame while
-        // Dex plays.
-        if (videoPlayerNote9.isPlaying && !dexRenderer.enabled && videoPlayerNote9.time >= 40)
+        // dexPlayed stops this firing again while Dex plays and after Note9 resumes, until Note9
+        // starts over.
+        if (videoPlayerNote9.isPlaying && !dexPlayed && videoPlayerNote9.time >= 40)
         {
             //Play the Dex video after 40 seconds, then resume the Note9 video when it reaches its end
             videoPlayerNote9.Pause();
             dexRenderer.enabled = true;
+            dexPlayed = true;
 			videoPlayerDex.Play();
             videoPlayerDex.loopPointReached += ResumePhoneVideo;
 
@@ -95,6 +97,7 @@ public class DexNote9 : MonoBehaviour, ITrackableEventHandler
 
 		// Dex output stays hidden until Note9 reaches 40 seconds.
 		dexRenderer.enabled = false;
+		dexPlayed = false;
 		videoPlayerNote9.Play();
 
         videoPlayerNote9.loopPointReached += Restart;
@@ -123,11 +126,13 @@ public class DexNote9 : MonoBehaviour, ITrackableEventHandler
     }
     void ResumePhoneVideo(VideoPlayer vid)
     {
+        dexRenderer.enabled = false;
         videoPlayerNote9.Play();
     }
 
     void Restart(VideoPlayer vid)
     {
+		dexPlayed = false;
 		videoPlayerNote9.Play();
 
         if (animator)

@@ -13,6 +13,7 @@ public class VideoTests : PhoneTests
         Assert.Matches(@"^Phone: video paused at 40\.[01] s, video playing at ", Line(screens[1], "Phone"));
         Assert.Equal("DexScreen: renderer on showing 1280x720", Line(screens[1], "DexScreen"));
         Assert.Matches(@"^Phone: video playing at 41\.\d s, video paused at 5\.0 s", Line(screens[2], "Phone"));
+        Assert.Equal("DexScreen: renderer off showing 1280x720", Line(screens[2], "DexScreen"));
     }
 
     [Fact]
