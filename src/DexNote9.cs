@@ -119,9 +119,11 @@ public class DexNote9 : MonoBehaviour, ITrackableEventHandler
 		// The target matches the video size, with a 16-bit depth buffer. For example, a 1920x1080
 		// clip gets a 1920x1080 texture.
 		RenderTexture texture = new RenderTexture(player.texture.width, player.texture.height, 16, RenderTextureFormat.ARGB32);
+		Destroy(player.targetTexture);
 		player.targetTexture = texture;
 		Material mat = new Material(Shader.Find("Unlit/Texture"));
 		mat.mainTexture = texture;
+		Destroy(renderer.material);
 		renderer.material = mat;
     }
     void ResumePhoneVideo(VideoPlayer vid)

@@ -17,7 +17,7 @@ namespace UnityEngine
         internal bool destroyed;
         public virtual string name { get => objectName; set => objectName = value; }
         public static implicit operator bool(Object o) => o is not null && !o.destroyed;
-        public static void Destroy(Object obj) => Player.destroyQueue.Add(obj);
+        public static void Destroy(Object obj) { if (obj is not null) Player.destroyQueue.Add(obj); }
         public static Object Instantiate(Object original, Transform parent) => Player.Clone((GameObject)original, parent);
         public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Instantiate((Object)original, parent);
     }
