@@ -48,6 +48,7 @@ public class DexNote9 : MonoBehaviour, ITrackableEventHandler
             dexRenderer.enabled = true;
             dexPlayed = true;
 			videoPlayerDex.Play();
+            videoPlayerDex.loopPointReached -= ResumePhoneVideo;
             videoPlayerDex.loopPointReached += ResumePhoneVideo;
 
 
@@ -100,6 +101,7 @@ public class DexNote9 : MonoBehaviour, ITrackableEventHandler
 		dexPlayed = false;
 		videoPlayerNote9.Play();
 
+        videoPlayerNote9.loopPointReached -= Restart;
         videoPlayerNote9.loopPointReached += Restart;
 
 		if (animator)
