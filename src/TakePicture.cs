@@ -45,7 +45,7 @@ public class TakePicture : MonoBehaviour
 
         // Waits for the current frame to finish before the capture render.
         yield return new WaitForEndOfFrame();
-        string path = "/mnt/sdcard/DCIM/Camera/QuavilorSelfie_" + System.DateTime.Now.Year + System.DateTime.Now.Month + System.DateTime.Now.Day + System.DateTime.Now.Hour + System.DateTime.Now.Minute + System.DateTime.Now.Second + ".jpg";
+        string path = "/mnt/sdcard/DCIM/Camera/QuavilorSelfie_" + System.DateTime.Now.ToString("yyyyMMddHHmmss") + ".jpg";
         int resolutionX = (int)(Screen.width * superSize);
 		int resolutionY = (int)(Screen.height * superSize);
 		RenderTexture rt = new RenderTexture(resolutionX, resolutionY, 24);
