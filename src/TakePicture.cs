@@ -71,6 +71,7 @@ public class TakePicture : MonoBehaviour
         
 
         var imageBytes = screenImage.EncodeToJPG();
+        Destroy(screenImage);
         System.IO.File.WriteAllBytes(path, imageBytes);
 
 		AndroidJavaClass jcUnityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
