@@ -70,26 +70,32 @@ public class TakePicture : MonoBehaviour
 
         
 
-        var imageBytes = screenImage.EncodeToJPG();
-        Destroy(screenImage);
-        System.IO.File.WriteAllBytes(path, imageBytes);
+        try
+        {
+            var imageBytes = screenImage.EncodeToJPG();
+            Destroy(screenImage);
+            System.IO.File.WriteAllBytes(path, imageBytes);
 
-		AndroidJavaClass jcUnityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
-		AndroidJavaObject joActivity = jcUnityPlayer.GetStatic<AndroidJavaObject>("currentActivity");
-		AndroidJavaObject joContext = joActivity.Call<AndroidJavaObject>("getApplicationContext");
+			AndroidJavaClass jcUnityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
+			AndroidJavaObject joActivity = jcUnityPlayer.GetStatic<AndroidJavaObject>("currentActivity");
+			AndroidJavaObject joContext = joActivity.Call<AndroidJavaObject>("getApplicationContext");
 
-		AndroidJavaClass jcMediaScannerConnection = new AndroidJavaClass("android.media.MediaScannerConnection");
-		AndroidJavaClass jcEnvironment = new AndroidJavaClass("android.os.Environment");
-		AndroidJavaObject joExDir = jcEnvironment.CallStatic<AndroidJavaObject>("getExternalStorageDirectory");
-		// The media scan makes the saved photo appear in the gallery.
-		jcMediaScannerConnection.CallStatic("scanFile", joContext, new string[] { path }, null, null);
+			AndroidJavaClass jcMediaScannerConnection = new AndroidJavaClass("android.media.MediaScannerConnection");
+			AndroidJavaClass jcEnvironment = new AndroidJavaClass("android.os.Environment");
+			AndroidJavaObject joExDir = jcEnvironment.CallStatic<AndroidJavaObject>("getExternalStorageDirectory");
+			// The media scan makes the saved photo appear in the gallery.
+			jcMediaScannerConnection.CallStatic("scanFile", joContext, new string[] { path }, null, null);
 
 
-		// The UI and both watermarks come back half a second after saving.
-		yield return new WaitForSeconds(0.5f);
-		uI.SetActive(true);
-		watermark.SetActive(false);
-        watermarkSelfie.SetActive(false);
+			// The UI and both watermarks come back half a second after saving.
+			yield return new WaitForSeconds(0.5f);
+        }
+        finally
+        {
+			uI.SetActive(true);
+			watermark.SetActive(false);
+            watermarkSelfie.SetActive(false);
+        }
 	}
 
     /// <summary>

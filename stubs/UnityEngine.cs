@@ -429,7 +429,8 @@ namespace UnityEngine
 
         internal static void Resume(MonoBehaviour owner, IEnumerator body)
         {
-            if (!body.MoveNext()) return;
+            try { if (!body.MoveNext()) return; }
+            catch (Exception e) { Debug.LogError(e.Message); return; }
             long frame = frames;
             double start = Time.now;
             Func<bool> ready = body.Current switch
