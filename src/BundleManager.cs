@@ -81,6 +81,7 @@ public class BundleManager : MonoBehaviour
             SaveAssetBundle(bundle.data, GetFilePath(fileName));
             SetDownloadOptions();
 		}
+        request.Dispose();
     }
     void SaveAssetBundle(byte[] data, string path)
     {

@@ -31,6 +31,7 @@ namespace UnityEngine.Networking
         public string error { get; private set; }
 
         public void SendWebRequest() => Task.Run(Send);
+        public void Dispose() => downloadHandler.data = null;
 
         async Task Send()
         {
