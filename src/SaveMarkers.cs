@@ -28,8 +28,6 @@ public class SaveMarkers : MonoBehaviour
 			AndroidJavaObject joContext = joActivity.Call<AndroidJavaObject>("getApplicationContext");
 
 			AndroidJavaClass jcMediaScannerConnection = new AndroidJavaClass("android.media.MediaScannerConnection");
-			AndroidJavaClass jcEnvironment = new AndroidJavaClass("android.os.Environment");
-			AndroidJavaObject joExDir = jcEnvironment.CallStatic<AndroidJavaObject>("getExternalStorageDirectory");
 			// The media scan makes the new file appear in the gallery.
 			jcMediaScannerConnection.CallStatic("scanFile", joContext, new string[] { path }, null, null);
 			yield return new WaitForSeconds(0.01f);

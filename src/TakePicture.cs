@@ -81,8 +81,6 @@ public class TakePicture : MonoBehaviour
 			AndroidJavaObject joContext = joActivity.Call<AndroidJavaObject>("getApplicationContext");
 
 			AndroidJavaClass jcMediaScannerConnection = new AndroidJavaClass("android.media.MediaScannerConnection");
-			AndroidJavaClass jcEnvironment = new AndroidJavaClass("android.os.Environment");
-			AndroidJavaObject joExDir = jcEnvironment.CallStatic<AndroidJavaObject>("getExternalStorageDirectory");
 			// The media scan makes the saved photo appear in the gallery.
 			jcMediaScannerConnection.CallStatic("scanFile", joContext, new string[] { path }, null, null);
 
