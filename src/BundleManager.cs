@@ -123,10 +123,10 @@ public class BundleManager : MonoBehaviour
 		{
 			// A prefab is matched to a scene object named "ImageTarget_" plus the prefab name.
 			// Prefabs with no match are skipped.
-			GameObject graphic = GameObject.Find("ImageTarget_" + request.allAssets[i].name);
-			if (graphic != null)
+			GameObject marker = GameObject.Find("ImageTarget_" + request.allAssets[i].name);
+			if (marker != null)
 			{
-                Transform target = graphic.transform;
+                Transform target = marker.transform;
                 // Existing content is removed so a reloaded bundle replaces what was there instead
                 // of adding to it.
                 foreach (Transform child in target)
@@ -137,17 +137,17 @@ public class BundleManager : MonoBehaviour
                 // to leave the target empty at once.
                 target.DetachChildren();
 
-				Transform ptt = ((GameObject)Instantiate(request.allAssets[i], target)).transform;
-				ptt.localPosition = new Vector3(0, 0, 0);
-				ptt.localRotation = Quaternion.identity;
-				ptt.localScale = new Vector3(1, 1, 1);
+				Transform content = ((GameObject)Instantiate(request.allAssets[i], target)).transform;
+				content.localPosition = new Vector3(0, 0, 0);
+				content.localRotation = Quaternion.identity;
+				content.localScale = new Vector3(1, 1, 1);
 				// New content is added with its renderers off and is not drawn until they are
 				// enabled again.
-				Renderer[] renderers = ptt.GetComponentsInChildren<Renderer>();
+				Renderer[] renderers = content.GetComponentsInChildren<Renderer>();
                 for (int j = 0; j < renderers.Length; j++){
 					renderers[j].enabled = false;
                 }
-				ptt.gameObject.SetActive(true);
+				content.gameObject.SetActive(true);
 			}
 			else
 			{
@@ -217,17 +217,17 @@ public class BundleManager : MonoBehaviour
                 FileInfo[] fileInfos = dir.GetFiles();
                 
                 foreach (FileInfo fileInfo in fileInfos){
-                    bool noFile = true;
+                    bool unlisted = true;
 					for (int j = 0; j < bundles.Length; j++)
 					{
                         if(fileInfo.Name == bundles[j].fileName + ".unity3d"){
-                            noFile = false;
+                            unlisted = false;
                             break;
                         }
 
 					}
 
-					if (noFile)
+					if (unlisted)
 					{
 						// The extension is stripped because GetFilePath adds it back. Each
 						// deletion also rebuilds the menu.
