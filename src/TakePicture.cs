@@ -55,7 +55,7 @@ public class TakePicture : MonoBehaviour
 		float currentAspect = Camera.main.aspect;
         // Matches the render texture. Scaling both sides by superSize keeps the screen's own
         // ratio.
-        Camera.main.aspect = (float)resolutionX / (float)resolutionY;
+        Camera.main.aspect = (float)resolutionX / resolutionY;
 
         Camera.main.Render();
         // ReadPixels reads from RenderTexture.active, so this must be set after rendering and
