@@ -138,9 +138,9 @@ public class BundleManager : MonoBehaviour
                 target.DetachChildren();
 
 				Transform content = ((GameObject)Instantiate(request.allAssets[i], target)).transform;
-				content.localPosition = new Vector3(0, 0, 0);
+				content.localPosition = Vector3.zero;
 				content.localRotation = Quaternion.identity;
-				content.localScale = new Vector3(1, 1, 1);
+				content.localScale = Vector3.one;
 				// New content is added with its renderers off and is not drawn until they are
 				// enabled again.
 				Renderer[] renderers = content.GetComponentsInChildren<Renderer>();
